@@ -108,7 +108,7 @@ namespace Serwis
     /// </summary>
     public class JPKSender
     {
-        private const string JPK_URI = "https://e-dokumenty.mf.gov.pl";
+        private static readonly string JPK_URI = serwis.AppSettingManager.GetApplicationSettingActual("AdresBramkiJPK");
 
         private string fileName;
         private string name;
@@ -232,9 +232,8 @@ namespace Serwis
                 "schemaVersion", Utils.GetXMLAttribute(inputFileContent, "KodFormularza", "wersjaSchemy"));
 
             xmlInitUpload.Add("FileName", name);
-            // This is the string length in UTF-16 characters, not a byte count; the two differ for
-            // non-ASCII text in UTF-8.
-            xmlInitUpload.Add("ContentLength", inputFileContent.Length);
+            // The length in UTF-8 bytes, the form in which the file is packed and hashed.
+            xmlInitUpload.Add("ContentLength", Encoding.UTF8.GetByteCount(inputFileContent));
 
             xmlInitUpload.Add("HashValue", Utils.SHA256(inputFileContent), "algorithm", "SHA-256", "encoding", "Base64");
 

@@ -16,7 +16,7 @@ namespace Serwis
 
                 // The date is the local current date; showException makes an HTTP error body
                 // readable here instead of null.
-                string responseText = new StreamReader( Internet.Request("https://wl-api.mf.gov.pl/api/search/nip/" + nip + "?date=" + DateTime.Now.ToString("yyyy-MM-dd"), "GET", null, null, "", true)).ReadToEnd();
+                string responseText = new StreamReader( Internet.Request(serwis.AppSettingManager.GetApplicationSettingActual("AdresBialejListy") + "/api/search/nip/" + nip + "?date=" + DateTime.Now.ToString("yyyy-MM-dd"), "GET", null, null, "", true)).ReadToEnd();
                 string status = "ERROR";
 
                 if (responseText.IndexOf( "\"statusVat\":") > 0) 

@@ -14,7 +14,7 @@ namespace Serwis
             try
             {
 
-                string responseText = new StreamReader( Internet.Request("https://wl-api.mf.gov.pl/api/check/nip/" + nip + "/bank-account/" + account, "GET", null, null, "", true)).ReadToEnd();
+                string responseText = new StreamReader( Internet.Request(serwis.AppSettingManager.GetApplicationSettingActual("AdresBialejListy") + "/api/check/nip/" + nip + "/bank-account/" + account, "GET", null, null, "", true)).ReadToEnd();
                 string status = "ERROR";
 
                 // Exact substring match: whitespace after the colon in the JSON would make both

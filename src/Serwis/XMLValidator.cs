@@ -39,38 +39,39 @@ namespace Serwis
                 string cont = string.Empty;
                 bool jpk = true;
                 HttpWebRequest req;
+                string adres = serwis.AppSettingManager.GetApplicationSettingActual("AdresSchematow");
                 
                 // PL: Pobieranie pliku schematu na podstawie przekazanej nazwy namespace
                 if (xml.IndexOf("JPK_VAT (3)")>0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_vat.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_vat.xsd");
                 else if (xml.IndexOf("JPK_PKPIR (2)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_pkpir.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_pkpir.xsd");
                 else if (xml.IndexOf("JPK_EWP (3)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_ewp3.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_ewp3.xsd");
                 else if (xml.IndexOf("JPK_EWP (2)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_ewp2.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_ewp2.xsd");
                 else if (xml.IndexOf("JPK_EWP (1)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_ewp.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_ewp.xsd");
                 else if (xml.IndexOf("JPK_FA (1)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_fa.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_fa.xsd");
                 else if (xml.IndexOf("JPK_FA (2)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_fa2.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_fa2.xsd");
                 else if (xml.IndexOf("JPK_FA (3)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_fa3.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_fa3.xsd");
                 else if (xml.IndexOf("JPK_FA (4)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_fa4.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_fa4.xsd");
                 else if (xml.IndexOf("JPK_MAG (1)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_mag.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_mag.xsd");
                 else if (xml.IndexOf("JPK_V7M (1)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_v7m.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_v7m.xsd");
                 else if (xml.IndexOf("JPK_V7K (1)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_v7k.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_v7k.xsd");
                 else if (xml.IndexOf("JPK_V7M (2)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_v7m2.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_v7m2.xsd");
                 else if (xml.IndexOf("JPK_V7K (2)") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/jpk_v7k2.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "jpk_v7k2.xsd");
                 else if (xml.IndexOf("kodSystemowy=\"FA (1)\"") > 0)
-                    req = (HttpWebRequest)WebRequest.Create("http://www.schemas.example/services/schematy/fa1.xsd");
+                    req = (HttpWebRequest)WebRequest.Create(adres + "fa1.xsd");
                 else if (xml.IndexOf("Deklaracja") > 0) 
                 { 
                     req = (HttpWebRequest)WebRequest.Create(nameSpace + "schemat.xsd"); 
