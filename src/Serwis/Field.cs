@@ -15,7 +15,7 @@ namespace Serwis
 
         public Field(string path, bool jpk)
         {
-            this.name = Path.GetFileName(path).Trim();
+            this.name = Path.GetFileName(path.Replace(':', '/')).Trim();
             this.title = this.name;
             this.jpk = jpk;
         }

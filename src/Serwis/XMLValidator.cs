@@ -217,7 +217,7 @@ namespace Serwis
                             i3 = schema.IndexOf("\"", i2);
                             string l = schema.Substring(i2, i3 - i2);
 
-                            l = Path.GetFileName(l);
+                            l = Path.GetFileName(l.Replace(':', '/'));
 
                             int i4 = schema.IndexOf("name=\"" + l + "\"");
                             if (i4 > 0)
