@@ -3,6 +3,7 @@
 //   dotnet Stubs.dll bramka PORT                 the JPK tax gateway, its file storage on PORT+1 (Bramka.cs)
 //   dotnet Stubs.dll bialalista PORT             the white-list API (BialaLista.cs)
 //   dotnet Stubs.dll schematy PORT               the schema server of the validator (Schematy.cs)
+//   dotnet Stubs.dll sqlserver PORT BAZA.db      SQL Server, handing the SQL on to SQLite (SqlServer.cs)
 // Each prints one line "ready" when it listens.
 global using System.Net;
 global using System.Text;
@@ -20,6 +21,7 @@ static class Program
             case "bramka": Http.Uruchom(new Bramka(port + 1).Obsluz, port, port + 1); break;
             case "bialalista": Http.Uruchom(new BialaLista(Path.Combine(katalog, "bialalista.csv")).Obsluz, port); break;
             case "schematy": Http.Uruchom(new Schematy(Path.Combine(katalog, "schematy")).Obsluz, port); break;
+            case "sqlserver": new SqlServer(args[2], Path.Combine(katalog, "baza.sql")).Uruchom(port); break;
             default: Console.Error.WriteLine("nieznana usługa: " + args[0]); Environment.Exit(2); break;
         }
     }
