@@ -5,7 +5,7 @@ create table nex_zl_samochody (zls_id numeric(18,0) not null primary key, zls_kh
     zls_marka varchar(55), zls_model varchar(55), zls_pojsilnika varchar(55), zls_moc varchar(55),
     zls_rokprod varchar(55), zls_nrvin varchar(55), zls_inne1 varchar(15), zls_inne2 varchar(15));
 
-create table nex_zl_mechanik (zlm_id int not null primary key, zlm_nazwisko varchar(50), zlm_imie varchar(50),
+create table nex_zl_mechanik (zlm_id bigint not null primary key, zlm_nazwisko varchar(50), zlm_imie varchar(50),
     zlm_termin int not null default 0);
 
 -- Ustawienia wydruku; 102 i 103 to pierwsza i ostatnia godzina terminarza.
@@ -16,7 +16,7 @@ insert into nex_zl_wydruk (zlw_id, zlw_1wartosc) values (103, '18:00');
 
 create table nex_zl_pozycje (zlp_id numeric(18,0) not null primary key, zlp_zlid numeric(18,0), zlp_twid int,
     zlp_rodzaj int, zlp_cenab decimal(18,2), zlp_ilosc decimal(18,3), zlp_rabat decimal(18,2),
-    zlp_wartosc decimal(18,2), zlp_opisnasz varchar(255), zlp_del int, zlp_mechanik int);
+    zlp_wartosc decimal(18,2), zlp_opisnasz varchar(255), zlp_del int, zlp_mechanik bigint);
 
 create table nex_zl_przyjecie (zlpr_id numeric(18,0) not null primary key, zlpr_zlid numeric(18,0),
     zlpr_opisklient varchar(4000), zlpr_opisnasz varchar(255), zlpr_cenab decimal(18,2), zlpr_ilosc decimal(18,3),

@@ -80,7 +80,7 @@ namespace serwis
         public TextBox boxnrrej, boxmarka, boxmodel, boxrok, boxpoj, boxvin, boxmoc, boxnrfabryczny, boxtyptech;
         void tabela()
         {
-            using (SqlConnection con = new SqlConnection(polacz))
+            SqlConnection con = new SqlConnection(polacz);
             {
                 try
                 {

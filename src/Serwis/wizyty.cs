@@ -397,6 +397,9 @@ namespace serwis
         {
             try
             {
+                // Under Mono a double-click also starts editing the cell, whose editor would
+                // write the old text back over the toggled value.
+                dataGridView1.EndEdit();
                 x = e.ColumnIndex;
                 y = e.RowIndex;
                 // A row or column index of -1 means the header was double-clicked, and those are
