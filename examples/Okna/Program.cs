@@ -58,45 +58,45 @@ static class Okna
         string towary = pozycja.mikro == "tak"
             ? "left join tw__ewid on tw_id=zlp_twid"
             : "left join tw__Towar on tw_Id=zlp_twid";
-        using (var con = new SqlConnection(pozycja.polacz))
-        {
-            var cmd = new SqlCommand("select zlp_twid, zlp_cenab, zlp_ilosc, zlp_opisnasz, zlp_mechanik, tw_symbol, tw_nazwa, tw_opis from nex_zl_pozycje "
-                + towary + " where zlp_id=@zlp_id", con);
-            cmd.Parameters.AddWithValue("@zlp_id", id);
-            con.Open();
-            using (var r = cmd.ExecuteReader())
-            {
-                r.Read();
-                pozycja.poprawiam = "tak";
-                pozycja.idtw = id;
-                pozycja.id_tw = r[0].ToString();
-                pozycja.textTwID.Text = r[0].ToString();
-                pozycja.cena.Value = Convert.ToDecimal(r[1]);
-                pozycja.ilosc.Value = Convert.ToDecimal(r[2]);
-                pozycja.textTwOpisNasz.Text = r[3].ToString();
-                pozycja.mechanik = Convert.ToInt64(r[4]);
-                pozycja.textTwSymbol.Text = r[5].ToString();
-                pozycja.textTwNazwa.Text = r[6].ToString();
-                pozycja.textTwOpis.Text = r[7].ToString();
-            }
-        }
+        object[] r = Wiersz(pozycja.polacz, "select zlp_twid, zlp_cenab, zlp_ilosc, zlp_opisnasz, zlp_mechanik, tw_symbol, tw_nazwa, tw_opis from nex_zl_pozycje "
+            + towary + " where zlp_id=@id", id);
+        pozycja.poprawiam = "tak";
+        pozycja.idtw = id;
+        pozycja.id_tw = r[0].ToString();
+        pozycja.textTwID.Text = r[0].ToString();
+        pozycja.cena.Value = Convert.ToDecimal(r[1]);
+        pozycja.ilosc.Value = Convert.ToDecimal(r[2]);
+        pozycja.textTwOpisNasz.Text = r[3].ToString();
+        pozycja.mechanik = Convert.ToInt64(r[4]);
+        pozycja.textTwSymbol.Text = r[5].ToString();
+        pozycja.textTwNazwa.Text = r[6].ToString();
+        pozycja.textTwOpis.Text = r[7].ToString();
     }
 
     /// <summary>Loads an intake record as the order form does before it opens the dialog to edit it.</summary>
     static void WczytajPrzyjecie(towarDodaj pozycja, long id)
     {
-        using (var con = new SqlConnection(pozycja.polacz))
+        object[] r = Wiersz(pozycja.polacz, "select zlpr_opisklient, zlpr_opisnasz from nex_zl_przyjecie where zlpr_id=@id", id);
+        pozycja.przyjeciepopraw = "tak";
+        pozycja.idtw = id;
+        pozycja.textTwOpis.Text = r[0].ToString();
+        pozycja.textTwOpisNasz.Text = r[1].ToString();
+    }
+
+    /// <summary>The values of the one row that sql selects for @id.</summary>
+    static object[] Wiersz(string polacz, string sql, long id)
+    {
+        using (var con = new SqlConnection(polacz))
         {
-            var cmd = new SqlCommand("select zlpr_opisklient, zlpr_opisnasz from nex_zl_przyjecie where zlpr_id=@zlpr_id", con);
-            cmd.Parameters.AddWithValue("@zlpr_id", id);
+            var cmd = new SqlCommand(sql, con);
+            cmd.Parameters.AddWithValue("@id", id);
             con.Open();
             using (var r = cmd.ExecuteReader())
             {
                 r.Read();
-                pozycja.przyjeciepopraw = "tak";
-                pozycja.idtw = id;
-                pozycja.textTwOpis.Text = r[0].ToString();
-                pozycja.textTwOpisNasz.Text = r[1].ToString();
+                var wartosci = new object[r.FieldCount];
+                r.GetValues(wartosci);
+                return wartosci;
             }
         }
     }

@@ -25,19 +25,12 @@ namespace Serwis.Tests
                 + "values (1, 5, 'WX12345', 'Fiat', 'Punto', '1242', '60', '2005', 'ZFA188', 'F-1', 'T-1'), (2, 6, 'KR777', 'Opel', 'Astra', '1600', '90', '2010', 'W0L', '', '')");
         }
 
-        public void Wykonaj(string sql, params object[] wartosci)
-        {
-            using (var con = new SqlConnection(Polacz))
-            {
-                var cmd = new SqlCommand(sql, con);
-                for (int i = 0; i < wartosci.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, wartosci[i]);
-                con.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
+        public void Wykonaj(string sql, params object[] wartosci) => Polecenie(sql, wartosci, c => c.ExecuteNonQuery());
 
-        public object Wartosc(string sql, params object[] wartosci)
+        public object Wartosc(string sql, params object[] wartosci) => Polecenie(sql, wartosci, c => c.ExecuteScalar());
+
+        /// <summary>Runs sql with its values as @p0, @p1...</summary>
+        object Polecenie(string sql, object[] wartosci, Func<SqlCommand, object> wykonaj)
         {
             using (var con = new SqlConnection(Polacz))
             {
@@ -45,7 +38,7 @@ namespace Serwis.Tests
                 for (int i = 0; i < wartosci.Length; i++)
                     cmd.Parameters.AddWithValue("@p" + i, wartosci[i]);
                 con.Open();
-                return cmd.ExecuteScalar();
+                return wykonaj(cmd);
             }
         }
 
