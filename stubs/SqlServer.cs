@@ -58,7 +58,7 @@ class SqlServer
 /// <summary>The rewrites of T-SQL text that SQLite needs for this program's statements.</summary>
 static class TSql
 {
-    static readonly string[] PoczatkiPolecen = { "INSERT", "UPDATE", "DELETE", "SELECT", "CREATE", "DROP", "ALTER", "SET" };
+    static readonly string[] PoczatkiPolecen = { "INSERT", "UPDATE", "DELETE", "SELECT", "CREATE", "SET" };
 
     /// <summary>Splits the text into words, string literals, [names] and single characters.</summary>
     static List<string> Slowa(string sql)
@@ -168,7 +168,7 @@ static class TSql
 /// <summary>One client connection: TDS messages in, SQLite work, TDS tokens out.</summary>
 class Sesja
 {
-    const byte DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttn = 0x20;
+    const byte DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10;
     static readonly byte[] Kolacja = { 0x09, 0x04, 0xD0, 0x00, 0x34 }; // SQL_Latin1_General_CP1_CI_AS
 
     readonly NetworkStream strumien;
@@ -201,7 +201,6 @@ class Sesja
                         case 0x10: Login(dane, odpowiedz); break;
                         case 0x01: Wykonaj(Ucs2(dane, Naglowki(dane), dane.Length - Naglowki(dane)), new List<SqliteParameter>(), false, odpowiedz); break;
                         case 0x03: Rpc(dane, odpowiedz); break;
-                        case 0x06: Done(odpowiedz, 0xFD, DoneAttn, 0, 0); break;
                         default: throw new NotSupportedException("Nieobsługiwany rodzaj wiadomości TDS: " + typ);
                     }
                 }
@@ -472,12 +471,12 @@ class Sesja
         int[] liczby = typ.Contains('(') ? typ.Split('(', ')')[1].Split(',').Select(s => int.TryParse(s, out int n) ? n : 4000).ToArray() : Array.Empty<int>();
         switch (rodzaj)
         {
-            case "int": case "integer": case "smallint": case "tinyint": return new(nazwa, "int", 0, 0, tabela, bazowa, klucz);
+            case "int": case "integer": return new(nazwa, "int", 0, 0, tabela, bazowa, klucz);
             case "bigint": return new(nazwa, "bigint", 0, 0, tabela, bazowa, klucz);
             case "bit": return new(nazwa, "bit", 0, 0, tabela, bazowa, klucz);
             case "float": case "real": case "double": return new(nazwa, "float", 0, 0, tabela, bazowa, klucz);
-            case "decimal": case "numeric": case "money":
-                return new(nazwa, "decimal", liczby.Length > 0 ? liczby[0] : 18, liczby.Length > 1 ? liczby[1] : (rodzaj == "money" ? 4 : 0), tabela, bazowa, klucz);
+            case "decimal": case "numeric":
+                return new(nazwa, "decimal", liczby.Length > 0 ? liczby[0] : 18, liczby.Length > 1 ? liczby[1] : 0, tabela, bazowa, klucz);
             case "":
                 var znane = wartosci.Where(w => w != null).ToList();
                 if (znane.Count > 0 && znane.All(w => w is long)) return new(nazwa, "bigint", 0, 0, tabela, bazowa, klucz);
@@ -584,11 +583,10 @@ class Odczyt
                 decimal d = (decimal)calosc / (decimal)Math.Pow(10, skala);
                 return dodatnia ? d : -d;
             }
-            case 0xE7: case 0xEF: case 0xA7: case 0xAF: // NVARCHAR, NCHAR, VARCHAR, CHAR
+            case 0xE7: // NVARCHAR
             {
                 ushort max = UInt16();
                 Bajty(5); // collation
-                bool unicode = typ == 0xE7 || typ == 0xEF;
                 byte[] b;
                 if (max == 0xFFFF)
                 {
@@ -605,14 +603,14 @@ class Odczyt
                     if (dl == 0xFFFF) return null;
                     b = Bajty(dl);
                 }
-                return unicode ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
+                return Encoding.Unicode.GetString(b);
             }
-            case 0x63: case 0x23: // NTEXT, TEXT (a long statement): length, collation, value with its length
+            case 0x63: // NTEXT (a long statement): length, collation, value with its length
             {
                 Bajty(4 + 5);
                 int dl = BitConverter.ToInt32(Bajty(4));
                 if (dl < 0) return null;
-                return typ == 0x63 ? Encoding.Unicode.GetString(Bajty(dl)) : Encoding.Latin1.GetString(Bajty(dl));
+                return Encoding.Unicode.GetString(Bajty(dl));
             }
             default:
                 throw new NotSupportedException("Nieobsługiwany typ parametru TDS: 0x" + typ.ToString("X2"));
