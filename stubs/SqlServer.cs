@@ -33,6 +33,13 @@ class SqlServer
             using var transakcja = baza.BeginTransaction();
             foreach (string polecenie in TSql.Podziel(TSql.Przepisz(File.ReadAllText(plikSchematu))))
                 new SqliteCommand(polecenie, baza, transakcja).ExecuteNonQuery();
+            // SQL Server turns '' written into an int or bigint column into 0; SQLite would keep the text
+            var calkowite = new List<(string, string)>();
+            using (var czytnik = new SqliteCommand("SELECT m.name, p.name FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND lower(p.type) IN ('int', 'bigint')", baza, transakcja).ExecuteReader())
+                while (czytnik.Read()) calkowite.Add((czytnik.GetString(0), czytnik.GetString(1)));
+            foreach ((string tabela, string kolumna) in calkowite)
+                foreach (string kiedy in new[] { "INSERT", "UPDATE OF [" + kolumna + "]" })
+                    new SqliteCommand($"CREATE TRIGGER [{tabela}_{kolumna}_{kiedy.Split(' ')[0]}] AFTER {kiedy} ON [{tabela}] WHEN NEW.[{kolumna}] = '' BEGIN UPDATE [{tabela}] SET [{kolumna}] = 0 WHERE rowid = NEW.rowid; END", baza, transakcja).ExecuteNonQuery();
             transakcja.Commit();
         }
     }
@@ -580,6 +587,7 @@ class Odczyt
                 if (dl == 0) return null;
                 bool dodatnia = Bajt() == 1;
                 var calosc = new System.Numerics.BigInteger(Bajty(dl - 1), isUnsigned: true);
+                if (skala == 0 && calosc <= long.MaxValue) return dodatnia ? (long)calosc : -(long)calosc; // exact: SQLite reads a decimal's text through a double
                 decimal d = (decimal)calosc / (decimal)Math.Pow(10, skala);
                 return dodatnia ? d : -d;
             }

@@ -55,6 +55,7 @@ namespace Serwis.Tests
             Okno_(okno, "btDodaj_Click");
 
             Assert.Equal("Škoda", baza.Wartosc("select zls_marka from nex_zl_samochody where zls_khid=@p0 and zls_nrrej=@p1", 20, "GD1234"));
+            Assert.Equal(Tests.Okno.Pole<long>(okno, "zls_id"), Convert.ToInt64(baza.Wartosc("select zls_id from nex_zl_samochody where zls_khid=@p0", 20)));
         }
 
         [Fact]

@@ -67,7 +67,30 @@ namespace Serwis.Tests
             okno.textTwOpisNasz.Text = "Wymiana oleju";
             Okno.Zdarzenie(okno, "btZapisz_Click", EventArgs.Empty);
 
-            Assert.Equal(113.75m, Convert.ToDecimal(baza.Wartosc("select zlp_wartosc from nex_zl_pozycje where zlp_zlid=100 and zlp_twid=1 and zlp_mechanik=3 and zlp_cenab=45.5")));
+            Assert.Equal(113.75m, Convert.ToDecimal(baza.Wartosc("select zlp_wartosc from nex_zl_pozycje where zlp_id=@p0 and zlp_zlid=100 and zlp_twid=1 and zlp_mechanik=3 and zlp_cenab=45.5", okno.idtw)));
+        }
+
+        [Fact]
+        public void NowaPozycjaBezMechanika_OtwieraSieDoPoprawy()
+        {
+            // a database of its own: a line that another test saves within the same second has the same time-based id
+            using (var wlasna = new Baza())
+            {
+                var okno = new towarDodaj { polacz = wlasna.Polacz, id1 = 600 };
+                Zaladuj(okno, 0);
+                Ceny(okno).CurrentCell = Ceny(okno).Rows[0].Cells[1];
+                Okno.Wywolaj(okno, "dataGridView1_CellClick", null, new DataGridViewCellEventArgs(1, 0));
+                Okno.Zdarzenie(okno, "btZapisz_Click", EventArgs.Empty);
+
+                // loaded as the order form loads a line before it opens the dialog to edit it
+                var poprawa = new towarDodaj { polacz = wlasna.Polacz, poprawiam = "tak", idtw = okno.idtw, id_tw = "2" };
+                poprawa.textTwID.Text = "2";
+                poprawa.mechanik = Convert.ToInt64(wlasna.Wartosc("select zlp_mechanik from nex_zl_pozycje where zlp_id=@p0", okno.idtw));
+                Zaladuj(poprawa);
+
+                Assert.Equal(0L, poprawa.mechanik);
+                Assert.Null(poprawa.cbmechanik.SelectedValue);
+            }
         }
 
         [Fact]
@@ -96,7 +119,7 @@ namespace Serwis.Tests
 
             Okno.Zdarzenie(okno, "btzapiszZgloszenie_Click", EventArgs.Empty);
 
-            Assert.Equal("Stuki w zawieszeniu\r\n", baza.Wartosc("select zlpr_opisklient from nex_zl_przyjecie where zlpr_zlid=300 and zlpr_opisnasz='Do sprawdzenia'"));
+            Assert.Equal("Stuki w zawieszeniu\r\n", baza.Wartosc("select zlpr_opisklient from nex_zl_przyjecie where zlpr_id=@p0 and zlpr_zlid=300 and zlpr_opisnasz='Do sprawdzenia'", okno.idtw));
         }
 
         [Fact]
