@@ -25,21 +25,23 @@ static class Okna
             case "samochody":
                 var pola = new TextBox[9];
                 for (int i = 0; i < pola.Length; i++) pola[i] = new TextBox();
-                var samochody = new samochody
+                using (var samochody = new samochody
                 {
                     polacz = polacz, id_khf = args[2], pd1 = "Nr Fabryczny", pd2 = "Typ Tech.",
                     boxnrrej = pola[0], boxmarka = pola[1], boxmodel = pola[2], boxrok = pola[3], boxpoj = pola[4],
                     boxvin = pola[5], boxmoc = pola[6], boxnrfabryczny = pola[7], boxtyptech = pola[8]
-                };
-                samochody.ShowDialog();
+                })
+                    samochody.ShowDialog();
                 Console.WriteLine("Nr Rej: {0}\nMarka: {1}\nModel: {2}\nRok: {3}\nPojemność: {4}\nVIN: {5}\nMoc: {6}\nNr Fabryczny: {7}\nTyp Tech.: {8}",
                     Array.ConvertAll(pola, p => (object)p.Text));
                 break;
             case "wizyty":
-                new wizyty { polacz = polacz }.ShowDialog();
+                using (var wizyty = new wizyty { polacz = polacz })
+                    wizyty.ShowDialog();
                 break;
             default:
-                var pozycja = new towarDodaj { polacz = polacz, mikro = mikro };
+            {
+                using var pozycja = new towarDodaj { polacz = polacz, mikro = mikro };
                 if (args[1] == "pozycja") pozycja.id1 = long.Parse(args[2]);
                 if (args[1] == "przyjecie") { pozycja.przyjeciedodaj = "tak"; pozycja.id1 = long.Parse(args[2]); }
                 if (args[1] == "pozycja-popraw") WczytajPozycje(pozycja, long.Parse(args[2]));
@@ -49,6 +51,7 @@ static class Okna
                     pozycja.textTwID.Text, pozycja.textTwSymbol.Text, pozycja.textTwNazwa.Text, pozycja.textTwOpis.Text,
                     pozycja.cena.Value, pozycja.ilosc.Value, pozycja.cbmechanik.SelectedValue, pozycja.textTwOpisNasz.Text);
                 break;
+            }
         }
     }
 
