@@ -116,13 +116,10 @@ namespace Serwis
             return Request(URI, "PUT", content, header, contentType);
         }
 
-        /// <summary>
-        /// The header argument is not passed on, so it has no effect.
-        /// </summary>
         public static Stream Get(string URI, WebHeaderCollection header = null)
         {
             
-            return Request(URI, "GET");
+            return Request(URI, "GET", (byte[])null, header);
         }
 
     }

@@ -301,8 +301,9 @@ namespace Serwis
                     header.Add(item.Key, item.Value);
                 }
 
-                // Upload failures return null and are not checked, so FinishUpload still runs.
-                Internet.Request(requestToUpload.Url, requestToUpload.Method, aes, header);
+                // A failed upload returns null; it stops the send before FinishUpload.
+                if (Internet.Request(requestToUpload.Url, requestToUpload.Method, aes, header) == null)
+                    throw new WebException("Nie przesłano pliku " + requestToUpload.FileName);
              }
         
         }
@@ -327,7 +328,9 @@ namespace Serwis
             // Redundant with the rewind in Internet.Request, but harmless.
             memory.Position = 0;
 
-           Internet.Post(JPK_URI + "/api/Storage/FinishUpload", memory, "application/json");
+           // A rejected FinishUpload returns null; the reference number is then not saved.
+           if (Internet.Post(JPK_URI + "/api/Storage/FinishUpload", memory, "application/json") == null)
+               throw new WebException("Bramka nie przyjęła zakończenia wysyłki " + finishUploadRequest.ReferenceNumber);
 
         }
 

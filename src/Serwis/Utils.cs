@@ -45,27 +45,29 @@ namespace Serwis
 
         /// <summary>
         /// Tries the current culture first, then swaps '.' for ',' and ',' for '.', so "12.50" and
-        /// "12,50" both parse on either culture. Unparsable or null input gives zero.
+        /// "12,50" both parse on either culture. Unparsable or null input gives zero. Group separators
+        /// are not accepted, so the other culture's decimal separator is never read as one.
         /// </summary>
         public static decimal ToDecimal(object input)
         {
             decimal value = decimal.Zero;
+            NumberStyles style = NumberStyles.Number & ~NumberStyles.AllowThousands;
             if (input == null)
             {
                 return decimal.Zero;
             }
 
-            if (decimal.TryParse(input.ToString(), out value))
+            if (decimal.TryParse(input.ToString(), style, CultureInfo.CurrentCulture, out value))
             {
                 return value;
             }
 
-            if (decimal.TryParse(input.ToString().Replace('.', ','), out value))
+            if (decimal.TryParse(input.ToString().Replace('.', ','), style, CultureInfo.CurrentCulture, out value))
             {
                 return value;
             }
 
-            if (decimal.TryParse(input.ToString().Replace(',', '.'), out value))
+            if (decimal.TryParse(input.ToString().Replace(',', '.'), style, CultureInfo.CurrentCulture, out value))
             {
                 return value;
             }

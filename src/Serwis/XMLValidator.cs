@@ -116,9 +116,8 @@ namespace Serwis
                 settings.XmlResolver = null;
                 settings.ValidationEventHandler += new ValidationEventHandler(ValidationXMLEvent);
 
-                XmlReader reader = XmlReader.Create(fileName, settings);
-
-                while (reader.Read()) ;
+                using (XmlReader reader = XmlReader.Create(fileName, settings))
+                    while (reader.Read()) ;
 
                 // PL: Sprawdzanie wyniku weryfikacji i zapis pliku wynikowego z wynikiem weryfikacji
                 if (result.Length > 0)
@@ -281,10 +280,11 @@ namespace Serwis
                 else if (fields.Count > 6)
                 {
                     int i1 = schema.IndexOf("\"" + fields[4].Name + "\"");
-                    int i2 = schema.LastIndexOf("<xsd:sequence", i1);
-                    int i3 = schema.IndexOf("</xsd:sequence>", i1);
-                    int i4 = schema.LastIndexOf(">", i2);
-                    int i5 = schema.LastIndexOf(">", i3);
+                    // A name or sequence not found gives -1, which no search may start from.
+                    int i2 = i1 < 0 ? -1 : schema.LastIndexOf("<xsd:sequence", i1);
+                    int i3 = i1 < 0 ? -1 : schema.IndexOf("</xsd:sequence>", i1);
+                    int i4 = i2 < 0 ? -1 : schema.LastIndexOf(">", i2);
+                    int i5 = i3 < 0 ? -1 : schema.LastIndexOf(">", i3);
                     string section = "";
                     if ((i1 > i2) && (i1 < i3) && (i4 - i2 == i5 - i3))
                     {

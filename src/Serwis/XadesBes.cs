@@ -62,9 +62,11 @@ namespace Serwis
             string xmlSignatureTemplate = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ds:Signature Id=\"{1}\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"><ds:SignedInfo Id=\"{2}\"><ds:CanonicalizationMethod Algorithm=\"http://www.w3.org/TR/2001/REC-xml-c14n-20010315\"/><ds:SignatureMethod Algorithm=\"http://www.w3.org/2001/04/xmldsig-more#rsa-sha256\"/><ds:Reference Id=\"{3}\" URI=\"#{5}\"><ds:DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\"/><ds:DigestValue>{15}</ds:DigestValue></ds:Reference><ds:Reference Id=\"{4}\" URI=\"#{6}\" Type=\"http://uri.etsi.org/01903#SignedProperties\"><ds:DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\"/><ds:DigestValue>{16}</ds:DigestValue></ds:Reference></ds:SignedInfo><ds:SignatureValue Id=\"{7}\">{19}</ds:SignatureValue><ds:KeyInfo><ds:KeyValue><ds:RSAKeyValue><ds:Modulus>{17}</ds:Modulus><ds:Exponent>{18}</ds:Exponent></ds:RSAKeyValue></ds:KeyValue><ds:X509Data><ds:X509Certificate>{20}</ds:X509Certificate></ds:X509Data></ds:KeyInfo><ds:Object><xades:QualifyingProperties xmlns:xades=\"http://uri.etsi.org/01903/v1.3.2#\" Id=\"{8}\" Target=\"#{1}\"><xades:SignedProperties xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" xmlns:xades=\"http://uri.etsi.org/01903/v1.3.2#\" Id=\"{6}\"><xades:SignedSignatureProperties><xades:SigningTime>{11}</xades:SigningTime><xades:SigningCertificate><xades:Cert><xades:CertDigest><ds:DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\"></ds:DigestMethod><ds:DigestValue>{14}</ds:DigestValue></xades:CertDigest><xades:IssuerSerial><ds:X509IssuerName>{12}</ds:X509IssuerName><ds:X509SerialNumber>{13}</ds:X509SerialNumber></xades:IssuerSerial></xades:Cert></xades:SigningCertificate></xades:SignedSignatureProperties><xades:SignedDataObjectProperties><xades:DataObjectFormat ObjectReference=\"#{3}\"><xades:Description></xades:Description><xades:MimeType>text/xml</xades:MimeType><xades:Encoding>http://www.w3.org/2000/09/xmldsig#base64</xades:Encoding></xades:DataObjectFormat></xades:SignedDataObjectProperties></xades:SignedProperties></xades:QualifyingProperties></ds:Object><ds:Object xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\" Id=\"{5}\" MimeType=\"text/xml\">{0}</ds:Object></ds:Signature>";
 
             // The embedded document must not carry its own XML declaration, so the exact UTF-8
-            // declaration is stripped. Declarations written any other way remain.
+            // declaration is stripped. Declarations written any other way remain. The document
+            // takes the place of {0} only for the digest and at the end, so that text of its own
+            // that looks like a placeholder is not filled in.
             input = input.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
-            string content = xmlSignatureTemplate.Replace("{0}", input);
+            string content = xmlSignatureTemplate;
 
             // ukey is the one Id needed again later, to find the data Object whose digest goes
             // into the first Reference.
@@ -73,14 +75,14 @@ namespace Serwis
                 .Replace("{3}", "id-" + Guid.NewGuid().ToString()).Replace("{4}", "id-" + Guid.NewGuid().ToString())
                 .Replace("{5}", ukey).Replace("{6}", "id-" + Guid.NewGuid().ToString())
                 .Replace("{7}", "id-" + Guid.NewGuid().ToString()).Replace("{8}", "id-" + Guid.NewGuid().ToString())
-                .Replace("{11}", DateTime.Now.ToString("s") + "Z").Replace("{12}", certificate.Issuer.Replace(", ", ","))
+                .Replace("{11}", DateTime.UtcNow.ToString("s") + "Z").Replace("{12}", certificate.Issuer.Replace(", ", ","))
                 .Replace("{13}", HexToDecimal(certificate.SerialNumber)).Replace("{14}",
                     Convert.ToBase64String(new SHA256Managed().ComputeHash(certificate.GetRawCertData())));
 
             // The placeholders must be filled in this order. Each digest covers text that already
             // holds the earlier values, and SignedInfo is signed only after both DigestValues are
             // in, so filling them in a different order would break verification.
-            XmlReader objReader = XDocument.Parse(content2, LoadOptions.PreserveWhitespace)
+            XmlReader objReader = XDocument.Parse(content2.Replace("{0}", input), LoadOptions.PreserveWhitespace)
                 .XPathSelectElement("//*[local-name()='Object'][@*[local-name()='Id' and .='" + ukey + "']]")
                 .CreateReader();
             objReader.MoveToContent();
@@ -111,7 +113,7 @@ namespace Serwis
 
             string content6 = content5.Replace("{19}", SignatureValue(signedInfoReady, certificate));
 
-            string content7 = content6.Replace("{20}", Convert.ToBase64String(certificate.GetRawCertData()));
+            string content7 = content6.Replace("{20}", Convert.ToBase64String(certificate.GetRawCertData())).Replace("{0}", input);
 
             return content7;
         }

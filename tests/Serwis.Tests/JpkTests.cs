@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using Xunit;
@@ -27,6 +29,42 @@ namespace Serwis.Tests
         }
 
         public void Dispose() => Zaslepka.Dispose();
+    }
+
+    /// <summary>
+    /// A gateway whose storage can't be reached: it hands out an upload address where nothing
+    /// listens, and takes FinishUpload all the same.
+    /// </summary>
+    sealed class BramkaBezMagazynu : IDisposable
+    {
+        readonly HttpListener nasluch = new HttpListener();
+        public readonly string Adres = "http://127.0.0.1:" + Pomoc.WolnyPort();
+
+        public BramkaBezMagazynu()
+        {
+            nasluch.Prefixes.Add(Adres + "/");
+            nasluch.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext k = nasluch.GetContext();
+                        string tresc = k.Request.Url.AbsolutePath.EndsWith("InitUploadSigned")
+                            ? "{\"ReferenceNumber\":\"1\",\"RequestToUploadFileList\":[{\"BlobName\":\"1\",\"FileName\":\"jpk_vat.xml.zip.aes\",\"Url\":\"http://127.0.0.1:" + Pomoc.WolnyPort() + "/1\",\"Method\":\"PUT\",\"HeaderList\":[]}]}"
+                            : "{}";
+                        byte[] bajty = Encoding.UTF8.GetBytes(tresc);
+                        k.Response.ContentLength64 = bajty.Length;
+                        k.Response.OutputStream.Write(bajty, 0, bajty.Length);
+                        k.Response.Close();
+                    }
+                }
+                catch (Exception) { } // stopped
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => nasluch.Close();
     }
 
     public class JpkTests : IClassFixture<Bramka>
@@ -79,8 +117,10 @@ namespace Serwis.Tests
         public void Podpis_XadesWeryfikujeSie_NieznanyNumerNieDajePodpisu()
         {
             string plik = Pomoc.KopiaDanych("jpk_vat.xml");
+            // signed where the clock is an hour ahead of UTC
+            var warszawa = new Dictionary<string, string>(bramka.Certyfikat.Srodowisko) { { "TZ", "Europe/Warsaw" } };
 
-            Serwis("-s", plik, bramka.Certyfikat.NumerSeryjny);
+            Pomoc.Serwis(bramka.Ustawienia, warszawa, "-s", plik, bramka.Certyfikat.NumerSeryjny);
 
             var dokument = new XmlDocument { PreserveWhitespace = true };
             dokument.Load(plik + ".xades");
@@ -88,6 +128,9 @@ namespace Serwis.Tests
             podpis.LoadXml(dokument.DocumentElement);
             Assert.True(podpis.CheckSignature());
             Assert.Contains("Zakład Usług Motoryzacyjnych Łódź", dokument.OuterXml);
+            DateTime czas = DateTime.Parse(dokument.GetElementsByTagName("SigningTime", "http://uri.etsi.org/01903/v1.3.2#")[0].InnerText,
+                CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+            Assert.InRange(DateTime.UtcNow - czas, TimeSpan.Zero, TimeSpan.FromMinutes(5));
 
             Serwis("-s", plik, "00");
 
@@ -139,6 +182,26 @@ namespace Serwis.Tests
             Serwis("-r", drugi, drugi + ".brak");
             Assert.False(File.Exists(drugi + ".referenceNumber"));
             Assert.Contains("brak", File.ReadAllText(drugi + ".error"));
+        }
+
+        [Fact]
+        public void Wyslanie_OdrzuconyLubNieprzeslanyPlik_ZapisujeBladBezNumeru()
+        {
+            // prepared again after its InitUpload was signed: the gateway rejects the file at FinishUpload
+            string plik = Pomoc.KopiaDanych("jpk_vat.xml");
+            Serwis("-i", plik);
+            Serwis("-s", plik + ".initUpload.xml", bramka.Certyfikat.NumerSeryjny);
+            Serwis("-i", plik);
+            Serwis("-e", plik, plik + ".initUpload.xml.xades");
+            Assert.False(File.Exists(plik + ".referenceNumber"));
+            Assert.NotEqual("", File.ReadAllText(plik + ".error"));
+
+            string drugi = Pomoc.KopiaDanych("jpk_vat.xml");
+            File.WriteAllText(drugi + ".auth", "<AuthData>kwota przychodu 1000</AuthData>");
+            using (var bezMagazynu = new BramkaBezMagazynu())
+                Pomoc.Serwis(new Dictionary<string, string> { { "AdresBramkiJPK", bezMagazynu.Adres } }, null, "-r", drugi, drugi + ".auth");
+            Assert.False(File.Exists(drugi + ".referenceNumber"));
+            Assert.Contains("Nie przesłano pliku", File.ReadAllText(drugi + ".error"));
         }
     }
 }
