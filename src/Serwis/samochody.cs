@@ -150,9 +150,9 @@ namespace serwis
             }
             else
             {
-                // The id is made from the digits of the current time. The result has 18 digits and
-                // fits in a long.
-                zls_id = Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssms"));
+                // The id is made from the digits of the current time, to the millisecond. The result
+                // has 17 digits and fits in a long.
+                zls_id = Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssfff"));
                 // The values must follow the column order of polecenie. Empty boxes are stored as
                 // empty strings, not NULL.
                 ds.Tables[0].Rows.Add(new Object[] {zls_id,id_khf, textNrRej.Text, textMarka.Text, textModel.Text,textPoj.Text,textMoc.Text,textRok.Text,textVin.Text,textNrFabryczny.Text,textTypTech.Text });
@@ -221,6 +221,9 @@ namespace serwis
         {
 
 
+            // A double-click on a column header gives row -1, which holds no vehicle.
+            if (e.RowIndex < 0)
+                return;
             // The row is remembered so that btPoprawsamochod_Click writes back to this same row.
             rekordtabela = e.RowIndex;
             textNrRej.Text = this.dgvSamochody.Rows[e.RowIndex].Cells["nr rej"].Value.ToString();
@@ -251,6 +254,8 @@ namespace serwis
             textMoc.Text = "";
             textRok.Text = "";
             textVin.Text = "";
+            textNrFabryczny.Text = "";
+            textTypTech.Text = "";
             btPoprawsamochod.Visible = false;
             btDodaj.Visible = true;
 
@@ -270,8 +275,8 @@ namespace serwis
                 this.dgvSamochody.Rows[rekordtabela].Cells["Nr Fabryczny"].Value = textNrFabryczny.Text;
                 this.dgvSamochody.Rows[rekordtabela].Cells["Typ Tech."].Value = textTypTech.Text;
                 // EndEdit commits the grid edits into the DataRow so Update sees it as modified.
-                // This assumes the grid rows are in the same order as the table rows.
-                ds.Tables[0].Rows[rekordtabela].EndEdit();
+                // The DataRow is the grid row's own, as a sorted grid shows the rows in another order.
+                ((DataRowView)this.dgvSamochody.Rows[rekordtabela].DataBoundItem).Row.EndEdit();
                 btZapisz_Click(sender,e);
 
             btDodaj.Visible = true;

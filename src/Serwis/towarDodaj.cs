@@ -92,6 +92,7 @@ namespace serwis
             }
             catch (Exception exception)
             {
+                connection.Close();
                 MessageBox.Show(exception.Message);
             }
         }
@@ -136,6 +137,7 @@ namespace serwis
                 }
                 catch (Exception exception)
                 {
+                    connection.Close();
                     MessageBox.Show(exception.Message);
                 }
             }
@@ -161,6 +163,7 @@ namespace serwis
             }
             catch (Exception exception)
             {
+                connection.Close();
                 MessageBox.Show(exception.Message);
             }
         }
@@ -198,6 +201,7 @@ namespace serwis
                 }
                 catch (Exception exception)
                 {
+                    connection.Close();
                     MessageBox.Show(exception.Message);
                 }
             }
@@ -473,7 +477,7 @@ namespace serwis
                 this.dataGridView1.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.DisplayedCellsExceptHeaders;
                 // Columns 0 and 1 are indexed directly, so the query in polecenie must return
                 // exactly a label column followed by a price column; any failure here, including a
-                // missing column, is swallowed by the empty catch.
+                // missing column, is swallowed by the catch, which only closes the connection.
                 this.dataGridView1.Columns[0].DefaultCellStyle.Alignment = DataGridViewContentAlignment.TopLeft;
                 this.dataGridView1.Columns[1].DefaultCellStyle.Alignment = DataGridViewContentAlignment.TopRight;
                 this.dataGridView1.Columns[0].Width = 20;
@@ -492,6 +496,7 @@ namespace serwis
             }
             catch (Exception)
             {
+                connection.Close();
             }
         }
 
@@ -511,23 +516,24 @@ namespace serwis
             {
                 this.id_tw = towar.id_tw;
             }
+            // On a new line the price is reset once the picker closes, so the user picks or
+            // types the price of the item just chosen. On an edit the preset price is kept;
+            // resetting it would lose the stored line price.
+            if (this.poprawiam == "nie")
+            {
+                this.cena.Value = (decimal) 0;
+            }
         }
 
         /// <summary>
         /// Runs every time the form regains focus, including after the item picker closes. It
-        /// refreshes the price grid for the chosen item, and on a new line it resets the price to
-        /// zero, so the user must pick or type it again.
+        /// refreshes the price grid for the chosen item and keeps the price the user entered.
         /// </summary>
         private void towarDodaj_Activated(object sender, EventArgs e)
         {
             if (this.textTwID.Text != "")
             {
                 this.id_tw = this.textTwID.Text;
-            }
-            // On an edit the preset price is kept; resetting it would lose the stored line price.
-            if (this.poprawiam == "nie")
-            {
-                this.cena.Value = (decimal) 0;
             }
             this.FillData();
         }
@@ -544,10 +550,9 @@ namespace serwis
             if (this.poprawiam == "nie" && this.przyjeciedodaj == "nie" && this.przyjeciepopraw == "nie")
             {
                 this.bt_popraw.Visible = false;
-                // The row id is the current time as a long: for 2024-03-05 14:07:09 the text is
-                // "20240305140709" plus the minute again ("07"), giving a 16-digit value that fits
-                // in Int64. Two saves within the same second produce the same id.
-                this.idtw = Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssms"));
+                // The row id is the current time as a long: for 2024-03-05 14:07:09.123 the text is
+                // "20240305140709123", a 17-digit value that fits in Int64.
+                this.idtw = Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssfff"));
                 this.towar();
                 this.btPoprawZgloszenie.Visible = false;
                 this.btzapiszZgloszenie.Visible = false;
@@ -591,7 +596,7 @@ namespace serwis
                 this.bt_popraw.Visible = false;
                 // Same time-derived id as for a new item line; here it becomes zlpr_id of the
                 // intake record.
-                this.idtw = Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssms"));
+                this.idtw = Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssfff"));
                 this.textTwID.Visible = false;
                 this.textTwNazwa.Visible = false;
                 this.textTwSymbol.Visible = false;

@@ -357,8 +357,10 @@ namespace serwis
             x = e.ColumnIndex;
             y = e.RowIndex;
             // Saves pending changes on every single click. A slot toggled by a double-click is
-            // therefore written on the next click or when the form closes.
-            adapter.Update(ds.Tables[0]);
+            // therefore written on the next click or when the form closes. A failed save, such as
+            // a slot another user changed meanwhile, is shown and the form stays open.
+            try { adapter.Update(ds.Tables[0]); }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
         }
 
         private void dataGridView1_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
@@ -414,15 +416,16 @@ namespace serwis
                             dataGridView1.Rows[y].Cells[x].Value = "Zajęty-Zajęty";
                         }
                         // EndEdit commits the row edit, so the adapter sees the row as modified on
-                        // the next Update.
-                        ds.Tables[0].Rows[y].EndEdit();
+                        // the next Update. The DataRow is the grid row's own, as the grid may be
+                        // sorted.
+                        ((DataRowView)dataGridView1.Rows[y].DataBoundItem).Row.EndEdit();
                     }
                     else
                     {
                         if (x > 2)
                         {
                             dataGridView1.Rows[y].Cells[x].Value = "Wolne";
-                            ds.Tables[0].Rows[y].EndEdit();
+                            ((DataRowView)dataGridView1.Rows[y].DataBoundItem).Row.EndEdit();
                         }
 
                     }
@@ -430,8 +433,8 @@ namespace serwis
         }
 
         /// <summary>
-        /// A final save on close. Any failure is ignored, including the case where the grid was
-        /// never loaded and adapter is null.
+        /// A final save on close. A failure is shown, except where the grid was never loaded and
+        /// adapter or the table is missing.
         /// </summary>
         private void wizyty_FormClosing(object sender, FormClosingEventArgs e)
         {
@@ -439,7 +442,7 @@ namespace serwis
             {
                 adapter.Update(ds.Tables[0]);
             }
-            catch { }
+            catch (Exception ex) { if (ds != null && ds.Tables.Count > 0) MessageBox.Show(ex.Message); }
         }
     }
 }

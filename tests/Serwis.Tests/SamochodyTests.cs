@@ -63,6 +63,9 @@ namespace Serwis.Tests
         {
             baza.Wykonaj("insert into nex_zl_samochody (zls_id, zls_khid, zls_nrrej, zls_marka) values (21, 21, 'PO21', 'Ford')");
             samochody okno = Okno("21");
+            // a double-click on a column header, row -1, chooses nothing
+            Tests.Okno.Wywolaj(okno, "dgvSamochody_CellDoubleClick", null, new DataGridViewCellEventArgs(2, -1));
+            Assert.Equal(-1, Tests.Okno.Pole<int>(okno, "rekordtabela"));
 
             Tests.Okno.Wywolaj(okno, "dgvSamochody_CellDoubleClick", null, new DataGridViewCellEventArgs(2, 0));
             Assert.Equal("Ford", Tests.Okno.Pole<TextBox>(okno, "textMarka").Text);

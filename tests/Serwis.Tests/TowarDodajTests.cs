@@ -62,6 +62,9 @@ namespace Serwis.Tests
 
             Ceny(okno).CurrentCell = Ceny(okno).Rows[0].Cells[1];
             Okno.Wywolaj(okno, "dataGridView1_CellClick", null, new DataGridViewCellEventArgs(1, 0));
+            // activated again, as after a message box or another window: the price stays
+            Okno.Zdarzenie(okno, "towarDodaj_Activated", EventArgs.Empty);
+            Assert.Equal(45.50m, okno.cena.Value);
             okno.ilosc.Value = 2.5m;
             okno.cbmechanik.SelectedValue = 3L;
             okno.textTwOpisNasz.Text = "Wymiana oleju";
@@ -73,24 +76,20 @@ namespace Serwis.Tests
         [Fact]
         public void NowaPozycjaBezMechanika_OtwieraSieDoPoprawy()
         {
-            // a database of its own: a line that another test saves within the same second has the same time-based id
-            using (var wlasna = new Baza())
-            {
-                var okno = new towarDodaj { polacz = wlasna.Polacz, id1 = 600 };
-                Zaladuj(okno, 0);
-                Ceny(okno).CurrentCell = Ceny(okno).Rows[0].Cells[1];
-                Okno.Wywolaj(okno, "dataGridView1_CellClick", null, new DataGridViewCellEventArgs(1, 0));
-                Okno.Zdarzenie(okno, "btZapisz_Click", EventArgs.Empty);
+            var okno = new towarDodaj { polacz = baza.Polacz, id1 = 600 };
+            Zaladuj(okno, 0);
+            Ceny(okno).CurrentCell = Ceny(okno).Rows[0].Cells[1];
+            Okno.Wywolaj(okno, "dataGridView1_CellClick", null, new DataGridViewCellEventArgs(1, 0));
+            Okno.Zdarzenie(okno, "btZapisz_Click", EventArgs.Empty);
 
-                // loaded as the order form loads a line before it opens the dialog to edit it
-                var poprawa = new towarDodaj { polacz = wlasna.Polacz, poprawiam = "tak", idtw = okno.idtw, id_tw = "2" };
-                poprawa.textTwID.Text = "2";
-                poprawa.mechanik = Convert.ToInt64(wlasna.Wartosc("select zlp_mechanik from nex_zl_pozycje where zlp_id=@p0", okno.idtw));
-                Zaladuj(poprawa);
+            // loaded as the order form loads a line before it opens the dialog to edit it
+            var poprawa = new towarDodaj { polacz = baza.Polacz, poprawiam = "tak", idtw = okno.idtw, id_tw = "2" };
+            poprawa.textTwID.Text = "2";
+            poprawa.mechanik = Convert.ToInt64(baza.Wartosc("select zlp_mechanik from nex_zl_pozycje where zlp_id=@p0", okno.idtw));
+            Zaladuj(poprawa);
 
-                Assert.Equal(0L, poprawa.mechanik);
-                Assert.Null(poprawa.cbmechanik.SelectedValue);
-            }
+            Assert.Equal(0L, poprawa.mechanik);
+            Assert.Null(poprawa.cbmechanik.SelectedValue);
         }
 
         [Fact]
