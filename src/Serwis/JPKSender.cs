@@ -446,7 +446,7 @@ namespace Serwis
         /// Saves the unsigned InitUpload and the encrypted file for signing outside this tool; the
         /// random AES key exists only inside the XML.
         /// </summary>
-        public void SaveInitUpoad(string fileName) {
+        public void SaveInitUpload(string fileName) {
             
             try {
 
@@ -471,7 +471,7 @@ namespace Serwis
         }
 
         /// <summary>
-        /// Needs the .aes file from the same SaveInitUpoad run, because only its key matches the
+        /// Needs the .aes file from the same SaveInitUpload run, because only its key matches the
         /// signed InitUpload.
         /// </summary>
         public void SendWithExternalSignature(string fileName, string initUploadFileName) {

@@ -20,11 +20,11 @@ namespace Serwis
                 return;
             }
 
-            // Sing is a separate member from Sign used in JPKSender; it takes an input and a
-            // second argument.
+            // SignFile signs a file and writes the result beside it; JPKSender signs its
+            // InitUpload text with Sign.
             if (args[0] == "-s") { // Podpis
                 XadesBes xadesBes = new XadesBes();
-                xadesBes.Sing(args[1], args[2]);
+                xadesBes.SignFile(args[1], args[2]);
                 return;
             }
 
@@ -37,9 +37,9 @@ namespace Serwis
 
             // First step of the external-signature flow; -e finishes it once the XML has been
             // signed.
-            if (args[0] == "-i") { // JPK Tylko zapisuje InitUpoad oraz szyfrowane AES
+            if (args[0] == "-i") { // JPK Tylko zapisuje InitUpload oraz szyfrowane AES
                 JPKSender jpkSender = new JPKSender();
-                jpkSender.SaveInitUpoad(args[1]);
+                jpkSender.SaveInitUpload(args[1]);
                 return;
             }
 

@@ -22,7 +22,7 @@ namespace Serwis
         /// Writes the result to fileName + ".xades". Any exception is written as its message to
         /// fileName + ".error" in UTF-16 instead of being thrown.
         /// </summary>
-        public void Sing(string fileName, string serialNumber)
+        public void SignFile(string fileName, string serialNumber)
         {
             try
             {
