@@ -15,10 +15,10 @@ namespace Serwis
         {
             StringBuilder sb = new StringBuilder();
 
-            X509Store key = new X509Store(StoreLocation.CurrentUser);
-            key.Open(OpenFlags.ReadOnly);
+            X509Store store = new X509Store(StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
 
-            foreach (X509Certificate2 certificate in key.Certificates)
+            foreach (X509Certificate2 certificate in store.Certificates)
             {
 
                 string name;
