@@ -169,7 +169,7 @@ namespace Serwis
 
             // leaveOpen is true so memoryStream can still be read after disposing the archive
             // writes the central directory; reading earlier gives an incomplete zip.
-            using (ZipArchive zipArchive = new ZipArchive((Stream)memoryStream, ZipArchiveMode.Create, true))
+            using (ZipArchive zipArchive = new ZipArchive(memoryStream, ZipArchiveMode.Create, true))
             {
                 // The zip entry has the original file name, and StreamWriter writes UTF-8 without
                 // a BOM.
@@ -374,7 +374,7 @@ namespace Serwis
         /// Stored as UTF-16 (Encoding.Unicode) beside the input file.
         /// </summary>
         private void SaveError(Exception e) {
-            File.WriteAllText(fileName + ".error", e.Message.ToString(), Encoding.Unicode);
+            File.WriteAllText(fileName + ".error", e.Message, Encoding.Unicode);
         }
 
         private void SaveReferenceNumber() {

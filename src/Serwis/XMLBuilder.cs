@@ -169,7 +169,7 @@ namespace Serwis
             }
 
             xml.Append(space + "<" + name + Params(param1, value1, param2, value2, param3, value3, param4, value4) +
-                       ">" + s.ToString() + "</" + name + ">");
+                       ">" + s + "</" + name + ">");
             xml.AppendLine();
         }
 

@@ -32,7 +32,7 @@ namespace Serwis
             }
             catch (Exception e)
             {
-                File.WriteAllText(fileName + ".error", e.Message.ToString(), Encoding.Unicode);
+                File.WriteAllText(fileName + ".error", e.Message, Encoding.Unicode);
             }
         }
 

@@ -48,7 +48,7 @@ namespace serwis
             this.poprawiam = "nie";
             this.przyjeciedodaj = "nie";
             this.przyjeciepopraw = "nie";
-            this.mechanik = (long) 1;
+            this.mechanik = 1;
             this.mikro = "nie";
             AppSettingManager.InitAppSettingManager();
             this.InitializeComponent();
@@ -154,8 +154,8 @@ namespace serwis
                 SqlCommand command = new SqlCommand(cmdText, connection);
                 command.Parameters.AddWithValue("@zlpr_id", this.idtw);
                 command.Parameters.AddWithValue("@zlpr_zlid", this.id1);
-                command.Parameters.AddWithValue("@zlpr_opisklient", this.textTwOpis.Text.ToString());
-                command.Parameters.AddWithValue("@zlpr_opisnasz", this.textTwOpisNasz.Text.ToString());
+                command.Parameters.AddWithValue("@zlpr_opisklient", this.textTwOpis.Text);
+                command.Parameters.AddWithValue("@zlpr_opisnasz", this.textTwOpisNasz.Text);
                 connection.Open();
                 command.ExecuteNonQuery();
                 connection.Close();
@@ -508,7 +508,6 @@ namespace serwis
             towar.boxTowarOpis = this.textTwOpis;
             towar.boxTowarID = this.textTwID;
             towar.polacz = this.polacz;
-            towar.polacz = this.polacz;
             towar.mikro = this.mikro;
             // The picker reports the chosen item through the passed text boxes. id_tw is copied
             // only when the dialog does not return OK; otherwise Activated reads it from textTwID.
@@ -521,7 +520,7 @@ namespace serwis
             // resetting it would lose the stored line price.
             if (this.poprawiam == "nie")
             {
-                this.cena.Value = (decimal) 0;
+                this.cena.Value = decimal.Zero;
             }
         }
 

@@ -172,7 +172,7 @@ namespace serwis
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString());
+                    MessageBox.Show(ex.Message);
                 }
             }
             catch (Exception ex)
@@ -180,7 +180,7 @@ namespace serwis
                 progressBar1.Visible = false;
                 button1.Visible = false;
 
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -308,7 +308,7 @@ namespace serwis
                 button1.Visible = false;
                 
             }
-            catch (Exception ex) { MessageBox.Show("Brak tebeli Terminy\r\nWygeneruj Tabele"); }
+            catch (Exception) { MessageBox.Show("Brak tebeli Terminy\r\nWygeneruj Tabele"); }
         }
         private string polecenie()
         {
