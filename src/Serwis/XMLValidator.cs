@@ -235,43 +235,42 @@ namespace Serwis
 
             }
 
-            string res = input;
-            string res2 = res;
+            string res2 = input;
 
-            if (res.IndexOf("Pattern") >= 0)
+            if (input.IndexOf("Pattern") >= 0)
                 res2 = "Nieprawidłowy format danych w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("Enumeration") >= 0)
+            else if (input.IndexOf("Enumeration") >= 0)
                 res2 = "Niepoprawny element w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("TotalDigits") >= 0)
+            else if (input.IndexOf("TotalDigits") >= 0)
                 res2 = "Za dużo cyfr w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("MaxLength") >= 0)
+            else if (input.IndexOf("MaxLength") >= 0)
                 res2 = "Za długi ciąg znaków w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("MinLength") >= 0)
+            else if (input.IndexOf("MinLength") >= 0)
                 res2 = "Za krótki ciąg znaków w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("MaxInclusive") >= 0)
+            else if (input.IndexOf("MaxInclusive") >= 0)
                 res2 = "Za duża wartość w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("MinInclusive") >= 0)
+            else if (input.IndexOf("MinInclusive") >= 0)
                 res2 = "Za mała wartość w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("SByte") >= 0)
+            else if (input.IndexOf("SByte") >= 0)
                 res2 = "Nieprawidłowe wskazanie w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("Integer") >= 0)
+            else if (input.IndexOf("Integer") >= 0)
                 res2 = "Nieprawidłowy format liczby całkowitej w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("Decimal") >= 0)
+            else if (input.IndexOf("Decimal") >= 0)
                 res2 = "Nieprawidłowy format kwoty w polu \"" + fields[0].Designation + "\".";
 
-            else if (res.IndexOf("niekompletną zawartość") >= 0)
+            else if (input.IndexOf("niekompletną zawartość") >= 0)
                 res2 = "Wymagane wypełnienie pola \"" + fields[2].Designation + "\".";
 
-            else if (res.IndexOf("nieprawidłowy element podrzędny") >= 0)
+            else if (input.IndexOf("nieprawidłowy element podrzędny") >= 0)
             {
                 if (fields.Count == 6)
                 {
@@ -310,7 +309,7 @@ namespace Serwis
             }
 
             else
-                res2 = res;
+                res2 = input;
 
             return res2;
         }

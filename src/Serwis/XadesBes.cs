@@ -66,12 +66,11 @@ namespace Serwis
             // takes the place of {0} only for the digest and at the end, so that text of its own
             // that looks like a placeholder is not filled in.
             input = input.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
-            string content = xmlSignatureTemplate;
 
             // ukey is the one Id needed again later, to find the data Object whose digest goes
             // into the first Reference.
             string ukey = "id-" + Guid.NewGuid().ToString();
-            string content2 = content.Replace("{1}", "id-" + Guid.NewGuid().ToString()).Replace("{2}", "id-" + Guid.NewGuid().ToString())
+            string content2 = xmlSignatureTemplate.Replace("{1}", "id-" + Guid.NewGuid().ToString()).Replace("{2}", "id-" + Guid.NewGuid().ToString())
                 .Replace("{3}", "id-" + Guid.NewGuid().ToString()).Replace("{4}", "id-" + Guid.NewGuid().ToString())
                 .Replace("{5}", ukey).Replace("{6}", "id-" + Guid.NewGuid().ToString())
                 .Replace("{7}", "id-" + Guid.NewGuid().ToString()).Replace("{8}", "id-" + Guid.NewGuid().ToString())
@@ -113,9 +112,7 @@ namespace Serwis
 
             string content6 = content5.Replace("{19}", SignatureValue(signedInfoReady, certificate));
 
-            string content7 = content6.Replace("{20}", Convert.ToBase64String(certificate.GetRawCertData())).Replace("{0}", input);
-
-            return content7;
+            return content6.Replace("{20}", Convert.ToBase64String(certificate.GetRawCertData())).Replace("{0}", input);
         }
 
         /// <summary>
@@ -160,8 +157,7 @@ namespace Serwis
                 var xt = new XmlDsigC14NTransform();
                 xt.LoadInput(memoryStream);
                 MemoryStream ms = xt.GetOutput() as MemoryStream;
-                string output = Encoding.UTF8.GetString(ms.ToArray());
-                return output;
+                return Encoding.UTF8.GetString(ms.ToArray());
             }
         }
 
@@ -191,9 +187,7 @@ namespace Serwis
                 }
             }
 
-            string str = new string(decimalNumber.Select(s => (char)('0' + s)).Reverse().ToArray());
-
-            return str;
+            return new string(decimalNumber.Select(s => (char)('0' + s)).Reverse().ToArray());
         }
     }
 }
